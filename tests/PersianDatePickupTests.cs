@@ -30,10 +30,10 @@ public class PersianDatePickupTests
         string page = App.Get("Default.aspx", "");
         Assert.Contains("<div class=\"divcls\"><input", page);
         Assert.Contains("Class=\"imgcls\" /></div>", page);
-        var urls = Regex.Matches(page, "WebResource.axd\\?([^\"]+)").Cast<Match>().Select(m => App.Get("WebResource.axd", m.Groups[1].Value)).ToArray();
-        Assert.Equal(File.ReadAllText(Root + "src/JsFarsiCalendar.js"), urls[0]);
-        Assert.Contains("PNG", urls[1]);
-        Assert.Equal(File.ReadAllText(Root + "src/calendar.css"), urls[2]);
+        var served = Regex.Matches(page, "WebResource.axd\\?([^\"]+)").Cast<Match>().Select(m => App.Get("WebResource.axd", m.Groups[1].Value)).ToArray();
+        Assert.Equal(File.ReadAllText(Root + "src/JsFarsiCalendar.js"), served[0]);
+        Assert.Contains("PNG", served[1]);
+        Assert.Equal(File.ReadAllText(Root + "src/calendar.css"), served[2]);
     }
 
     [Fact]
