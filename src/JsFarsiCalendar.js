@@ -32,14 +32,15 @@ function displayDatePicker(id) {
 // Shows month m of year y in the popup of box id: the buttons to the months before and after
 // around its name, then the week days from Saturday and the days under them.
 function pdpShow(id, y, m) {
-    var n = pdpFind(y, y + '/' + m + '/1'), d, s, call = '(\'' + id + '\',',
+    var n = pdpFind(y, y + '/' + m + '/1'), first = new Date(y + 621, 2, n), value = document.getElementById(id).value,
+        d, s, call = '(\'' + id + '\',',
         h = '<b onclick="pdpShow' + call + (m > 1 ? y + ',' + (m - 1) : y - 1 + ',12') + ')">&lt;</b> ' +
-            new Intl.DateTimeFormat('fa-u-ca-persian-nu-latn', { month: 'long', year: 'numeric' }).format(new Date(y + 621, 2, n)) +
+            new Intl.DateTimeFormat('fa-u-ca-persian-nu-latn', { month: 'long', year: 'numeric' }).format(first) +
             ' <b onclick="pdpShow' + call + (m < 12 ? y + ',' + (m + 1) : y + 1 + ',1') + ')">&gt;</b><div>' +
             '<i>\u0634</i><i>\u06cc</i><i>\u062f</i><i>\u0633</i><i>\u0686</i><i>\u067e</i><i>\u062c</i>';
     for (d = 1; (s = pdpDate(y, n + d - 1)).indexOf(y + '/' + m + '/') == 0; d++)
-        h += '<a' + (s == document.getElementById(id).value ? ' class="pdpsel"' : '') +
-            (d > 1 ? '' : ' style="grid-column:' + ((new Date(y + 621, 2, n).getDay() + 1) % 7 + 1) + '"') +
+        h += '<a' + (s == value ? ' class="pdpsel"' : '') +
+            (d > 1 ? '' : ' style="grid-column:' + ((first.getDay() + 1) % 7 + 1) + '"') +
             ' onclick="pdpPick' + call + '\'' + s + '\')">' + d + '</a>';
     document.getElementById(id + '_pdp').innerHTML = h + '</div>';
 }
