@@ -62,8 +62,9 @@ namespace PersianDatePickup
         }
 
         #endregion
-        private DateTime? _selectedDateTime;
-        private string _selectedPersianDate;
+        // Kept in view state for a postback that posts no box (disabled or hidden).
+        private DateTime? _selectedDateTime { get { return (DateTime?)ViewState["SelectedDateTime"]; } set { ViewState["SelectedDateTime"] = value; } }
+        private string _selectedPersianDate { get { return (string)ViewState["PersianDateString"]; } set { ViewState["PersianDateString"] = value; } }
 
         private bool _ShowPopupOnFocus;
         /// <summary>
@@ -138,7 +139,7 @@ namespace PersianDatePickup
         static private String GetPersianDateString(DateTime? dt)
         {
             // A null date maps to an empty string, which clears the box.
-            if(!dt.HasValue )
+            if(!dt.HasValue || dt < new PersianCalendar().MinSupportedDateTime)
                 return String.Empty;
                 
             PersianCalendar pc;
@@ -161,7 +162,7 @@ namespace PersianDatePickup
         {
             PersianCalendar pc;
             pc = new PersianCalendar();
-            string[] items = persianDateString.Split("/".ToCharArray());
+            string[] items = persianDateString?.Split("/".ToCharArray());
             try
             {
                 int year, month, day;

@@ -46,10 +46,12 @@ public class PersianDatePickupTests
     public void SelectedDateTimeSetFromCodeGivesThePersianDate()
     {
         Assert.Equal("1402/1/5", new PersianDatePickup.PersianDatePickup { SelectedDateTime = new DateTime(2023, 3, 25) }.PersianDateString);
+        Assert.Equal("", new PersianDatePickup.PersianDatePickup { SelectedDateTime = DateTime.MinValue }.PersianDateString);
     }
 
     [Theory]
     [InlineData("1402/1/5", "2023-03-25")]
+    [InlineData(null, null)]
     [InlineData("1402", null)]
     [InlineData("1402/a/5", null)]
     [InlineData("1402/13/1", null)]
@@ -64,8 +66,13 @@ public class PersianDatePickupTests
     public void PostbackReadsThePostedDate(string posted, string box, string result)
     {
         string page = App.Get("Default.aspx", "", "__VIEWSTATE=&Picker=" + HttpUtility.UrlEncode(posted));
-        Assert.Contains("type=\"text\" " + box, page);
-        Assert.Contains("<span id=\"Result\">" + result + "</span>", page);
+        // Posted again with its view state and no box, as a disabled box is, it keeps the date.
+        string again = App.Get("Default.aspx", "", "__VIEWSTATE=" + HttpUtility.UrlEncode(Regex.Match(page, "__VIEWSTATE\" value=\"([^\"]*)").Groups[1].Value));
+        foreach (string shown in new[] { page, again })
+        {
+            Assert.Contains("type=\"text\" " + box, shown);
+            Assert.Contains("<span id=\"Result\">" + result + "</span>", shown);
+        }
     }
 
     [Fact]
