@@ -148,11 +148,9 @@ namespace PersianDatePickup
             year = pc.GetYear(dt.Value);
             month = pc.GetMonth(dt.Value);
             day = pc.GetDayOfMonth(dt.Value);
-            string persisDate;
             // No zero padding: Persian 1402, month 1, day 5 gives "1402/1/5"; GetDateTime accepts
             // this form.
-            persisDate = string.Format("{0}/{1}/{2}", year, month, day);
-            return persisDate;
+            return string.Format("{0}/{1}/{2}", year, month, day);
         }
         /// <summary>
         /// Expects "year/month/day" on the Persian calendar. Too few parts, non-numeric parts or an
