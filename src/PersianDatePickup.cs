@@ -160,7 +160,7 @@ namespace PersianDatePickup
         {
             PersianCalendar pc;
             pc = new PersianCalendar();
-            string[] items = persianDateString?.Split("/".ToCharArray());
+            string[] items = persianDateString?.Split('/');
             try
             {
                 int year, month, day;
