@@ -92,11 +92,11 @@ namespace PersianDatePickup
         /// </summary>
         protected override bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
-            bool b = base.LoadPostData(postDataKey, postCollection);
+            bool changed = base.LoadPostData(postDataKey, postCollection);
             _selectedDateTime = GetDateTime(postCollection[postDataKey]);
             _selectedPersianDate=GetPersianDateString(_selectedDateTime);
             this.Text = _selectedDateTime.ToString();
-            return b;
+            return changed;
         }
         protected override void OnPreRender(EventArgs e)
         {
