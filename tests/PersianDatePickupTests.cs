@@ -27,10 +27,10 @@ public class PersianDatePickupTests
     [Fact]
     public void PageRendersBoxAndIconAndServesTheirResources()
     {
-        string page = App.Get("Default.aspx", "");
+        string page = App.Send("Default.aspx", "");
         Assert.Contains("<div class=\"divcls\"><input", page);
         Assert.Contains("Class=\"imgcls\" /></div>", page);
-        var served = Regex.Matches(page, "WebResource.axd\\?([^\"]+)").Cast<Match>().Select(m => App.Get("WebResource.axd", m.Groups[1].Value)).ToArray();
+        var served = Regex.Matches(page, "WebResource.axd\\?([^\"]+)").Cast<Match>().Select(m => App.Send("WebResource.axd", m.Groups[1].Value)).ToArray();
         Assert.Equal(File.ReadAllText(Root + "src/JsFarsiCalendar.js"), served[0]);
         Assert.Contains("PNG", served[1]);
         Assert.Equal(File.ReadAllText(Root + "src/calendar.css"), served[2]);
@@ -39,7 +39,7 @@ public class PersianDatePickupTests
     [Fact]
     public void ShowPopupOnFocusPutsThePickerCallOnTheBox()
     {
-        Assert.Contains("<input onclick=\"displayDatePicker(&#39;Picker&#39;);\"", App.Get("Default.aspx", ""));
+        Assert.Contains("<input onclick=\"displayDatePicker(&#39;Picker&#39;);\"", App.Send("Default.aspx", ""));
     }
 
     [Fact]
@@ -65,9 +65,9 @@ public class PersianDatePickupTests
     [InlineData("1402/1/40", "name=\"Picker\"", "none")]
     public void PostbackReadsThePostedDate(string posted, string box, string result)
     {
-        string page = App.Get("Default.aspx", "", "__VIEWSTATE=&Picker=" + HttpUtility.UrlEncode(posted));
+        string page = App.Send("Default.aspx", "", "__VIEWSTATE=&Picker=" + HttpUtility.UrlEncode(posted));
         // Posted again with its view state and no box, as a disabled box is, it keeps the date.
-        string again = App.Get("Default.aspx", "", "__VIEWSTATE=" + HttpUtility.UrlEncode(Regex.Match(page, "__VIEWSTATE\" value=\"([^\"]*)").Groups[1].Value));
+        string again = App.Send("Default.aspx", "", "__VIEWSTATE=" + HttpUtility.UrlEncode(Regex.Match(page, "__VIEWSTATE\" value=\"([^\"]*)").Groups[1].Value));
         foreach (string shown in new[] { page, again })
         {
             Assert.Contains("type=\"text\" " + box, shown);
@@ -85,7 +85,7 @@ public class PersianDatePickupTests
 // Hands one request to the page host's own domain: a GET, or a form POST when a body is given.
 public class Host : MarshalByRefObject
 {
-    public string Get(string page, string query, string body = null)
+    public string Send(string page, string query, string body = null)
     {
         var output = new StringWriter();
         var request = new Request(page, query, body, output);
